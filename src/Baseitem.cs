@@ -327,20 +327,20 @@ public class Baseitem
                 case enums._TRANSFORM.Position:
                     {
                         // FrameTick is in seconds, and the curves are advanced in milliseconds.
-                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, out value);
+                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, ref value);
                         m_TransformOffset.x = value.x;
                         m_TransformOffset.y = value.y;
                     }
                     break;
                 case enums._TRANSFORM.Rotation:
                     {
-                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, out value);
+                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, ref value);
                         m_RotationOffset = value.x;
                     }
                     break;
                 case enums._TRANSFORM.Scale:
                     {
-                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, out value);
+                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, ref value);
                         // This goes through the Scale property so DirtyScale is set. Fade and
                         // Colour write the field directly and only set the general Dirty flag
                         // below.
@@ -349,13 +349,13 @@ public class Baseitem
                     break;
                 case enums._TRANSFORM.Fade:
                     {
-                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, out value);
+                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, ref value);
                         m_Colour.a = value.x;
                     }
                     break;
                 case enums._TRANSFORM.Colour:
                     {
-                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, out value);
+                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, ref value);
                         m_Colour.r = value.x;
                         m_Colour.g = value.y;
                         m_Colour.b = value.z;
@@ -365,7 +365,7 @@ public class Baseitem
                     break;
                 case enums._TRANSFORM.UVScroll:
                     {
-                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, out value);
+                        p.m_Transform.Update(Game.Instance.FrameTick * 1000f, ref value);
                         // Setting xMin and yMin also shifts the width and height, which are then
                         // overwritten with the curve's z and w values.
                         m_UV.xMin = value.x;

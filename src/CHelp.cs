@@ -136,7 +136,7 @@ public class CHelp
 		{
 			if (CGame_Controller.Instance.Touch != null)
 			{
-				if (CGame_Controller.Instance.Touch.m_PrevState == CTouchInput.PrevTouch.TOUCH_NONE)
+				if (CGame_Controller.Instance.Touch.m_PrevState == CGame_Controller._STATE.Pressing)
 				{
 					for (int i = 0; i < m_PageButtons.Count; ++i)
 					{

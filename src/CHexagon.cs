@@ -169,7 +169,7 @@ public class CHexagon
 	/// </summary>
 	public bool IsClicked()
 	{
-		if(Util.AllowedTouchCheck() && CGame_Controller.Instance.Touch.m_PrevState == CTouch._State.UP)
+		if(Util.AllowedTouchCheck() && CGame_Controller.Instance.Touch.m_PrevState == CGame_Controller._STATE.Pressing)
 		{
 			// The tap counts within 40 units of the cell centre.
 			if(m_HexagonYellow.IsClickWithinRadius(Game.Instance.ConvertedPos,40))

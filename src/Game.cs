@@ -302,6 +302,7 @@ public class Game : MonoBehaviour
 
     void FixedUpdate()
     {
+        CheckOrientation();
         switch (m_State)
         {
             case _STATE.TitleScreen:
@@ -333,7 +334,7 @@ public class Game : MonoBehaviour
         if (CGame_Controller.Instance != null)
             if (CGame_Controller.Instance.Touch != null)
             {
-                CGame_Controller.Instance.Touch.Position(out m_ClickedPosition);
+                CGame_Controller.Instance.Touch.Position(ref m_ClickedPosition);
 
                 // The touch position is in screen pixels. It is turned into world space through
                 // the game camera so other code can test hits against world objects.

@@ -222,7 +222,7 @@ public class Game_Main
 		{
 			if (Util.AllowedTouchCheck() == true)
 			{
-				if (CGame_Controller.Instance.Touch.m_PrevState == CTouchInput.PrevTouch.TOUCH_NONE)
+				if (CGame_Controller.Instance.Touch.m_PrevState == CGame_Controller._STATE.Pressing)
 				{
 					if (m_UndoButton.IsClickWithinArea(Game.Instance.ConvertedPos) == true)
 					{
@@ -235,7 +235,7 @@ public class Game_Main
 		{
 			if (Util.AllowedTouchCheck() == true)
 			{
-				if (CGame_Controller.Instance.Touch.m_PrevState == CTouchInput.PrevTouch.TOUCH_NONE)
+				if (CGame_Controller.Instance.Touch.m_PrevState == CGame_Controller._STATE.Pressing)
 				{
 					Game.Instance.SetState(Game._STATE.GameOver);
 				}

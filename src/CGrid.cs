@@ -431,7 +431,7 @@ public class CGrid : CBaseClass
 		
 		// A single number equal to the answer does not count; at least one operator and a second
 		// number are needed.
-		if(m_CalculatedValue == Game.Instance.Main.Sum.Answer && m_SelectedHexagons.Count > 1)
+		if(m_CalculatedValue == Game.Instance.Main.Sum.Answer && m_SelectedHexagons.Count > 2)
 		{
 			Game.Instance.Main.SumCompleted();
 		}

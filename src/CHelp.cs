@@ -157,6 +157,7 @@ public class CHelp
 							Game.Instance.Title.State = Game_Title._State.TitleScreen;
 							Show(false);
 							CAdvertising.Instance.Show();
+							break;
 						}
 					}
 				}

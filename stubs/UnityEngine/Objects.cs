@@ -25,6 +25,16 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) { Destroy(obj); }
 
+        /// <summary>As in the engine, a destroyed object compares equal to null.</summary>
+        public static bool operator ==(Object a, Object b)
+        {
+            return ReferenceEquals(a, b) || (a is null || a.m_Destroyed) && (b is null || b.m_Destroyed);
+        }
+
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+        public override bool Equals(object other) { return ReferenceEquals(this, other); }
+        public override int GetHashCode() { return base.GetHashCode(); }
+
         internal virtual void OnDestroyed() { }
     }
 

@@ -1,0 +1,162 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using fenrolio;
+
+public class DrawingTests
+{
+    static CLargeBitmapFont Font(string text, CLargeBitmapFont._Alignment alignment)
+    {
+        CLargeBitmapFont font = new CLargeBitmapFont();
+        font.Reference(CFontManager.Instance.Find("96agencyfb"), false);
+        font.SetDetails(text, new Vector2(300, 200), 1f, 0f, alignment, 0f);
+        return font;
+    }
+
+    [Fact]
+    public void FontAlignsBreaksLinesAndRebuildsOnlyForNewText()
+    {
+        new Host().Frame();
+        CLargeBitmapFont left = Font("00", CLargeBitmapFont._Alignment.LEFT);
+        CLargeBitmapFont centre = Font("00", CLargeBitmapFont._Alignment.CENTER);
+        CLargeBitmapFont right = Font("00", CLargeBitmapFont._Alignment.RIGHT);
+        float width = left.PixelStringWidth;
+        Assert.Equal(96f, width);
+        Assert.Equal(324f, left.GetLetterQuad(0).Position.x);
+        Assert.Equal(372f, left.GetLetterQuad(1).Position.x);
+        Assert.Equal(324f - width / 2, centre.GetLetterQuad(0).Position.x);
+        Assert.Equal(324f - width, right.GetLetterQuad(0).Position.x);
+
+        CLargeBitmapFont lines = Font("0|0", CLargeBitmapFont._Alignment.LEFT);
+        Assert.Equal(200f, lines.GetLetterQuad(0).Position.y);
+        Assert.Equal(200f + lines.DefaultLetterHeight, lines.GetLetterQuad(1).Position.y);
+        Assert.Equal(348f, lines.GetLetterQuad(1).Position.x);
+
+        UIQuadObject first = left.GetLetterQuad(0);
+        left.Text("00", true);
+        Assert.Same(first, left.GetLetterQuad(0));
+        left.Text("01", true);
+        Assert.NotSame(first, left.GetLetterQuad(0));
+        Assert.False(first.Used);
+
+        left.Destroy();
+        Assert.False(right.GetLetterQuad(0).QuadBatch == null);
+        Assert.Null(CFontManager.Instance.Find("Arial"));
+    }
+
+    [Fact]
+    public void AtlasFlipsUVsAndFindsImagesByName()
+    {
+        new Host().Frame();
+        CAtlasManager atlas = CAtlasManager.Instance;
+        Atlas_Image background = atlas.Image("BACKGROUND.png", false);
+
+        Assert.Equal(new Rect(0f, 0.5f, 0.375f, 0.5f), background.UV);
+        Assert.Equal(2048, background.Sheet.TexturePtr.width);
+        Assert.Null(atlas.Image("background", false));
+        Assert.Same(background, atlas.Image("background", true));
+        Assert.Equal(29, atlas.Filenames.Count);
+
+        AtlasGraphicImage graphic = new GameObject().AddComponent<AtlasGraphicImage>();
+        graphic.UpdateData(atlas.Filenames.IndexOf("grid.png"));
+        Assert.Equal("grid.png", graphic.ImageData.Filename);
+        graphic.UpdateData(atlas.Filenames.Count);
+        Assert.Equal("grid.png", graphic.ImageData.Filename);
+    }
+
+    static Vector3 Centre(Mesh mesh) { return (mesh.vertices[0] + mesh.vertices[2]) * 0.5f; }
+
+    [Fact]
+    public void QuadsAreDrawnWhereTheLayoutPutsThemAndTheirPoolIsReused()
+    {
+        Host host = new Host();
+        host.Frame();
+        CQuadBatch batch = UIQuadBatcher.Instance.Add("Test", Util.UIMaterial(false));
+        UIQuadObject quad = Util.BuildQuad("easy.png", 0f, batch, new Vector3(100, 200, 0));
+        host.Frame();
+        Mesh mesh = batch.ObjectPtr.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal(new Vector3(-284, 312, 0), Centre(mesh));
+        Assert.True(quad.IsClickWithinArea(new Vector3(-284 + 64, 312 + 29, 0)));
+        Assert.False(quad.IsClickWithinArea(new Vector3(-284 + 66, 312, 0)));
+        Assert.True(quad.IsClickWithinRadius(new Vector3(-284, 312 + 20, 0), 25));
+        Assert.False(quad.IsClickWithinRadius(new Vector3(-284, 312 + 20, 0), 15));
+
+        quad.Position = new Vector3(200, 200, 0);
+        quad.Alpha = 0.25f;
+        host.Frame();
+        Assert.Equal(new Vector3(-184, 312, 0), Centre(mesh));
+        Assert.Equal(0.25f, mesh.colors[0].a);
+        Assert.True(quad.IsClickWithinArea(new Vector3(-184, 312, 0)));
+        quad.GlobalScale = 0f;
+        host.Frame();
+        Assert.Equal(mesh.vertices[0], mesh.vertices[2]);
+
+        UIQuadManager manager = UIQuadManager.Instance;
+        int reserved = manager.m_ReserveQuads;
+        while (manager.m_ReserveQuads == reserved)
+            manager.Add(null, null, 0f);
+        Assert.Equal(reserved + 1, manager.m_ReserveQuads);
+        manager.Delete(quad);
+        Assert.False(quad.Used);
+        Assert.Equal(0, batch.Count);
+        Assert.True(manager.Add(null, null, 0f).Used);
+        Assert.Equal(reserved + 1, manager.m_ReserveQuads);
+        host.Frame();
+        Assert.Empty(mesh.vertices);
+    }
+
+    [Fact]
+    public void BatcherFindsTheFirstBatchOfANameAndForgetsDestroyedOnes()
+    {
+        new Host().Frame();
+        UIQuadBatcher batcher = UIQuadBatcher.Instance;
+        CQuadBatch first = batcher.Add("Twice", Util.UIMaterial(false));
+        CQuadBatch second = batcher.Add("Twice", Util.UIMaterial(false));
+        Assert.Same(first, batcher.Get("Twice"));
+        Assert.Same(GameObject.Find("UIQuadBatcher").transform, first.ObjectPtr.transform.parent);
+
+        UIQuadObject quad = Util.BuildQuad("logo.png", Util.UIMaterial(true), "logo.png", 0f);
+        CQuadBatch own = batcher.AddToNewBatch("Own", quad);
+        Assert.Same(own, quad.QuadBatch);
+        Assert.Same(quad.MaterialPtr, own.ObjectPtr.renderer.sharedMaterial);
+        batcher.AddToBatch("Twice", quad);
+        Assert.Same(first, quad.QuadBatch);
+
+        first.Show(false);
+        Assert.Same(second.ObjectPtr, GameObject.Find("QuadBatch_Twice"));
+        batcher.Destroy("Twice", true);
+        Assert.Same(second, batcher.Get("Twice"));
+        Assert.False(quad.Used);
+        Assert.True(first.ObjectPtr == null);
+    }
+
+    [Fact]
+    public void PsdViewerBuildsGroupsAndLayersFromItsLayout()
+    {
+        Host host = new Host();
+        host.Frame();
+        CPSDViewer viewer = new GameObject("Viewer").AddComponent<CPSDViewer>();
+        viewer.m_PSDData.Add(new CPSDViewer.CPSDDataFile { m_AtlasData = (TextAsset)Resources.Load("test/psd/layout"), m_BaseFolder = "test/psd/" });
+        viewer.m_ReparentGroups.Add(new CPSDViewer.CReparent { m_Child = "UIQuadBatcher/PSD/Menu/Art", m_NewParent = "UIQuadBatcher/PSD" });
+        host.Frame();
+
+        Assert.Equal(new[] { "Menu", "Menu/Art" }, viewer.m_Groups);
+        CPSDViewer.CLayerItem start = viewer.GetLayer("Menu", "start.png");
+        Assert.Equal(new Vector2(165, 230), start.Quad.Position);
+        Assert.Equal(CAtlasManager.Instance.Image("easy.png", false).UV, start.Quad.UV);
+        CPSDViewer.CLayerItem page = viewer.GetLayer("menu/art", "PAGE.png");
+        Assert.Equal(new Vector2(380, 420), page.Quad.Size);
+        Assert.Null(viewer.GetLayer("Menu", "sketch.png"));
+        Assert.Null(viewer.GetLayer("", "*_note.png"));
+
+        viewer.EnableGroup("Menu", false);
+        Assert.Equal(0f, start.Quad.Alpha);
+        Assert.NotEqual(0f, page.Quad.Alpha);
+        viewer.EnableLayer("Menu", "start.png", true);
+        Assert.Equal(1f, start.Quad.Alpha);
+
+        Assert.Equal("Menu", viewer.GetGroup("Menu").name);
+        Assert.NotNull(GameObject.Find("UIQuadBatcher/PSD/Art"));
+        Assert.Null(GameObject.Find("UIQuadBatcher/PSD/Menu/Art"));
+    }
+}

@@ -39,6 +39,19 @@ public class DrawingTests
         Assert.NotSame(first, left.GetLetterQuad(0));
         Assert.False(first.Used);
 
+        right.TrimArea = new Rect(0, 0, 260, 400);
+        right.ForceUpdate(false);
+        Assert.Equal(1f, right.GetLetterQuad(0).GlobalScale);
+        Assert.Equal(0f, right.GetLetterQuad(1).GlobalScale);
+        right.SetColour(1f, 0f, 0f, 1f);
+        Assert.Equal(new Color(1f, 0f, 0f, 1f), right.GetLetterQuad(1).Colour);
+        right.Offset(new Vector2(5, 0));
+        Assert.Equal(new Vector2(5, 0), right.GetLetterQuad(0).Offset);
+        right.Hide();
+        Assert.False(right.GetLetterQuad(0).QuadBatch.ObjectPtr.activeSelf);
+        right.Show();
+        Assert.True(right.GetLetterQuad(0).QuadBatch.ObjectPtr.activeSelf);
+
         left.Destroy();
         Assert.False(right.GetLetterQuad(0).QuadBatch == null);
         Assert.Null(CFontManager.Instance.Find("Arial"));
@@ -87,6 +100,9 @@ public class DrawingTests
         Assert.Equal(new Vector3(-184, 312, 0), Centre(mesh));
         Assert.Equal(0.25f, mesh.colors[0].a);
         Assert.True(quad.IsClickWithinArea(new Vector3(-184, 312, 0)));
+        quad.RotationAngle = 90f;
+        host.Frame();
+        Assert.Equal(new Vector3(-184 - 30, 312 + 65, 0), mesh.vertices[0]);
         quad.GlobalScale = 0f;
         host.Frame();
         Assert.Equal(mesh.vertices[0], mesh.vertices[2]);

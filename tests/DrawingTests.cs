@@ -16,7 +16,7 @@ public class DrawingTests
     [Fact]
     public void FontAlignsBreaksLinesAndRebuildsOnlyForNewText()
     {
-        new Host().Frame();
+        new Host();
         CLargeBitmapFont left = Font("00", CLargeBitmapFont._Alignment.LEFT);
         CLargeBitmapFont centre = Font("00", CLargeBitmapFont._Alignment.CENTER);
         CLargeBitmapFont right = Font("00", CLargeBitmapFont._Alignment.RIGHT);
@@ -60,7 +60,7 @@ public class DrawingTests
     [Fact]
     public void AtlasFlipsUVsAndFindsImagesByName()
     {
-        new Host().Frame();
+        new Host();
         CAtlasManager atlas = CAtlasManager.Instance;
         Atlas_Image background = atlas.Image("BACKGROUND.png", false);
 
@@ -83,7 +83,6 @@ public class DrawingTests
     public void QuadsAreDrawnWhereTheLayoutPutsThemAndTheirPoolIsReused()
     {
         Host host = new Host();
-        host.Frame();
         CQuadBatch batch = UIQuadBatcher.Instance.Add("Test", Util.UIMaterial(false));
         UIQuadObject quad = Util.BuildQuad("easy.png", 0f, batch, new Vector3(100, 200, 0));
         host.Frame();
@@ -124,7 +123,7 @@ public class DrawingTests
     [Fact]
     public void BatcherFindsTheFirstBatchOfANameAndForgetsDestroyedOnes()
     {
-        new Host().Frame();
+        new Host();
         UIQuadBatcher batcher = UIQuadBatcher.Instance;
         CQuadBatch first = batcher.Add("Twice", Util.UIMaterial(false));
         CQuadBatch second = batcher.Add("Twice", Util.UIMaterial(false));
@@ -150,7 +149,6 @@ public class DrawingTests
     public void PsdViewerBuildsGroupsAndLayersFromItsLayout()
     {
         Host host = new Host();
-        host.Frame();
         CPSDViewer viewer = new GameObject("Viewer").AddComponent<CPSDViewer>();
         viewer.m_PSDData.Add(new CPSDViewer.CPSDDataFile { m_AtlasData = (TextAsset)Resources.Load("test/psd/layout"), m_BaseFolder = "test/psd/" });
         viewer.m_ReparentGroups.Add(new CPSDViewer.CReparent { m_Child = "UIQuadBatcher/PSD/Menu/Art", m_NewParent = "UIQuadBatcher/PSD" });

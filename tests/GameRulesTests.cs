@@ -9,7 +9,7 @@ public class GameRulesTests
     [Fact]
     public void SumFoldsLeftToRightAndAnEmptyListKeepsTheLastAnswer()
     {
-        new Host().Frame();
+        new Host();
         CCalculateSum sum = new CCalculateSum();
 
         sum.CalculateSum(new List<int> { 2, 3, 4 }, new List<CGrid._HexagonValue> { Addition, Multiplication });
@@ -110,7 +110,6 @@ public class GameRulesTests
     public void ControllerReportsEachStateEdgeForOneFrame()
     {
         Host host = new Host();
-        host.Frame();
         CGame_Controller controller = CGame_Controller.Instance;
 
         Input.mousePosition = new Vector3(10, 20, 0);

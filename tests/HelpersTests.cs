@@ -30,7 +30,7 @@ public class HelpersTests
     [Fact]
     public void BaseitemAppliesItsTransformsAndDropsFinishedOnes()
     {
-        new Host().Frame();
+        new Host();
         Baseitem item = new Baseitem();
         Graph.CLinear fade = new Graph.CLinear { Loopable = false };
         fade.Add(new Vector4(1, 0, 0, 0), 0);
@@ -76,7 +76,7 @@ public class HelpersTests
     [Fact]
     public void UtilParsesHashesShufflesAndConvertsPositions()
     {
-        new Host().Frame();
+        new Host();
         Assert.Equal(new Vector2(1.5f, -2f), Util.Parse2("1.5,-2"));
         Assert.Equal(new Vector3(1, 2, 3), Util.Parse3("1,2,3"));
         Assert.Equal(new Rect(1, 2, 3, 4), Util.ParseRect("1,2,3,4"));
@@ -105,7 +105,6 @@ public class HelpersTests
     public void ParticleObjectIsRemovedOnlyOnceItsParticlesHaveFinished()
     {
         Host host = new Host();
-        host.Frame();
         GameObject sparks = new GameObject("Sparks");
         sparks.AddComponent<ParticleSystem>().duration = 0.1f;
         sparks.AddComponent<AutoDestroyParticleSystem>();

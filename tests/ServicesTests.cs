@@ -10,7 +10,6 @@ public class ServicesTests
     public void AudioPlaysAtTheGlobalVolumeAndRemovesFinishedOrTimedOutSounds()
     {
         Host host = new Host();
-        host.Frame();
         CAudio audio = CAudio.Instance;
         audio.GlobalVolume = 0.5f;
 
@@ -59,7 +58,7 @@ public class ServicesTests
     [Fact]
     public void WordListsLoadAndHandOutUnusedListsWordsAndIgnoredCategories()
     {
-        new Host().Frame();
+        new Host();
         CListManager lists = new CListManager();
         lists.Initialise();
 
@@ -94,7 +93,7 @@ public class ServicesTests
         Console.SetOut(log);
         try
         {
-            new Host().Frame();
+            new Host();
             CAdvertising ads = CAdvertising.Instance;
             IRevMobListener listener = ads;
             listener.AdDisplayed("banner");

@@ -1,5 +1,6 @@
 // The host's part, which the engine does for a real build: it builds the scene the game's scripts look for, sets
-// their inspector values, starts it with a first frame, and runs frames through the engine stand-in's player loop with input from its caller.
+// their inspector values, starts it with a first frame, and runs frames through the engine stand-in's player loop
+// with input from its caller.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -170,7 +170,6 @@ namespace UnityEngine
     /// <summary>An orthographic camera looking along +z.</summary>
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
@@ -296,9 +295,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Color> m_Colours = new Dictionary<string, Color>();
-        public Shader shader;
-
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
         public void SetTexture(string property, Texture texture) { m_Textures[property] = texture; }
         public void SetColor(string property, Color colour) { m_Colours[property] = colour; }
         public Texture mainTexture { get { return m_Textures.GetValueOrDefault("_MainTex"); } set { m_Textures["_MainTex"] = value; } }

@@ -21,14 +21,14 @@ namespace UnityEngine
         public static int width, height;
     }
 
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
+    public enum ScreenOrientation { Portrait, LandscapeLeft }
 
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { MiddleRight }
 
     public class GUIStyleState
     {
@@ -49,7 +49,7 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) { Labels.Add(text); }
     }
 
-    public enum EventType { Repaint, Layout }
+    public enum EventType { Repaint }
 
     public class Event
     {
@@ -57,9 +57,9 @@ namespace UnityEngine
         public static Event current = new Event();
     }
 
-    public enum KeyCode { None, Home, End, PageUp, PageDown, F1 }
+    public enum KeyCode { Home, End, PageUp, PageDown, F1 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -95,7 +93,7 @@ public class GameJobsTests
             var cell = cells.First(c => c.Text == token.Value);
             cells.Remove(cell);
             host.Click(cell.X, cell.Y);
-            score += token.Value switch { "+" => 25, "-" => 50, "X" => 100, _ => 100 };
+            score += token.Value switch { "+" => 25, "-" => 50, _ => 100 };
             if (Game.Instance.Main.State == Game_Main._State.CompletedSum)
                 break;
         }
@@ -111,34 +109,24 @@ public class GameJobsTests
     [Fact]
     public void TimeOutShowsTheScoreSubmitsItAndANewGameStarts()
     {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            Host host = Play.Game(Play.HardX, Play.HardY);
-            host.Wait(29);
-            Assert.Equal(Game_Main._State.Playing, Game.Instance.Main.State);
-            host.Wait(2);
-            Assert.Equal(Game_Main._State.GameOver, Game.Instance.Main.State);
-            Assert.Equal("SCORE:00000000", Play.Text(host, 516));
+        Host host = Play.Game(Play.HardX, Play.HardY);
+        host.Wait(29);
+        Assert.Equal(Game_Main._State.Playing, Game.Instance.Main.State);
+        host.Wait(2);
+        Assert.Equal(Game_Main._State.GameOver, Game.Instance.Main.State);
+        Assert.Equal("SCORE:00000000", Play.Text(host, 516));
 
-            host.Click(384, 512);
-            Assert.Equal(Game._STATE.TitleScreen, Game.Instance.State);
-            Assert.Null(Game.Instance.Main);
-            Assert.Contains("KongregateAPI.SubmitData: HARD_SCORE = 0", log.ToString());
+        string log = Play.Log(() => host.Click(384, 512));
+        Assert.Equal(Game._STATE.TitleScreen, Game.Instance.State);
+        Assert.Null(Game.Instance.Main);
+        Assert.Contains("KongregateAPI.SubmitData: HARD_SCORE = 0", log);
 
-            host.Wait(1.5f);
-            host.Click(Play.EasyX, Play.EasyY);
-            host.Wait(2);
-            Assert.Equal(Game_Main._State.Playing, Game.Instance.Main.State);
-            Assert.Equal(0, Game.Instance.Main.Round);
-            Assert.Equal(Game.Instance.Main.Sum.Answer.ToString(), Play.Text(host, Play.TargetY));
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        host.Wait(1.5f);
+        host.Click(Play.EasyX, Play.EasyY);
+        host.Wait(2);
+        Assert.Equal(Game_Main._State.Playing, Game.Instance.Main.State);
+        Assert.Equal(0, Game.Instance.Main.Round);
+        Assert.Equal(Game.Instance.Main.Sum.Answer.ToString(), Play.Text(host, Play.TargetY));
     }
 
     [Fact]

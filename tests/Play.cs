@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 /// <summary>Plays the game through the example's host, the way `dotnet run --project example` does.</summary>
@@ -31,5 +33,22 @@ public static class Play
     public static string Text(Host host, int y)
     {
         return host.Texts().Where(t => t.Y == y).Select(t => t.Text).SingleOrDefault();
+    }
+
+    /// <summary>What the action writes to the log (Util.Log and Debug.Log print to standard output).</summary>
+    public static string Log(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
     }
 }

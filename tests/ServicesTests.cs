@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -88,30 +86,23 @@ public class ServicesTests
     [Fact]
     public void AdvertisingShowsHidesAndItsListenerCallbacksLog()
     {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            new Host();
-            CAdvertising ads = CAdvertising.Instance;
-            IRevMobListener listener = ads;
-            listener.AdDisplayed("banner");
-            Assert.True(ads.DidWeReceiveAdd);
-            ads.Hide();
-            Assert.True(ads.m_Hidden);
-            Assert.False(ads.DidWeReceiveAdd);
-            ads.Show();
-            Assert.False(ads.m_Hidden);
+        new Host();
+        CAdvertising ads = CAdvertising.Instance;
+        IRevMobListener listener = ads;
+        listener.AdDisplayed("banner");
+        Assert.True(ads.DidWeReceiveAdd);
+        ads.Hide();
+        Assert.True(ads.m_Hidden);
+        Assert.False(ads.DidWeReceiveAdd);
+        ads.Show();
+        Assert.False(ads.m_Hidden);
 
+        string log = Play.Log(() =>
+        {
             listener.AdDidReceive("banner");
             listener.UserClickedInTheAd("video");
-            Assert.Contains(">>> AdDidReceive", log.ToString());
-            Assert.Contains(">>> AdClicked: video", log.ToString());
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        });
+        Assert.Contains(">>> AdDidReceive", log);
+        Assert.Contains(">>> AdClicked: video", log);
     }
 }

@@ -33,16 +33,18 @@ namespace fenrolio
         /// </summary>
         public UIQuadObject Add(Material _material, Texture2D _texture, float _zoverride)
         {
+            UIQuadObject quad = new UIQuadObject();
             int index = m_Quads.FindIndex(_quad => !_quad.Used);
             if (index == -1)
             {
-                index = m_Quads.Count;
-                m_Quads.Add(null);
+                m_Quads.Add(quad);
                 m_ReserveQuads++;
             }
+            else
+            {
+                m_Quads[index] = quad;
+            }
 
-            UIQuadObject quad = new UIQuadObject();
-            m_Quads[index] = quad;
             quad.Used = true;
             quad.MaterialPtr = _material;
             quad.ZOverride = _zoverride;

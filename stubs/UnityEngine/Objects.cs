@@ -77,11 +77,10 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component, new() { return (T)Attach(new T()); }
 
-        /// <summary>The old engine call that names the component's type.</summary>
+        /// <summary>The old engine call that names an engine component's type.</summary>
         public Component AddComponent(string type)
         {
-            Type t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                .FirstOrDefault(x => x.Name == type && typeof(Component).IsAssignableFrom(x));
+            Type t = typeof(Component).Assembly.GetTypes().FirstOrDefault(x => x.Name == type && typeof(Component).IsAssignableFrom(x));
             return t == null ? null : Attach((Component)Activator.CreateInstance(t));
         }
 

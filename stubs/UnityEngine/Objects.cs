@@ -49,6 +49,7 @@ namespace UnityEngine
         {
             gameObject.m_Components.Remove(this);
             PlayerLoop.Call(this, "OnDestroy");
+            PlayerLoop.Forget(this);
         }
     }
 

@@ -209,6 +209,13 @@ namespace UnityEngine
             PlayerPrefs.Forget();
         }
 
+        /// <summary>A destroyed component leaves the loop.</summary>
+        internal static void Forget(Component c)
+        {
+            s_Components.Remove(c);
+            s_Started.Remove(c);
+        }
+
         static bool IsLive(Component c)
         {
             return !c.m_Destroyed && (!(c is Behaviour b) || b.enabled) && c.gameObject.activeInHierarchy;

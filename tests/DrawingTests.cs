@@ -163,9 +163,19 @@ public class DrawingTests
         Assert.Null(viewer.GetLayer("Menu", "sketch.png"));
         Assert.Null(viewer.GetLayer("", "*_note.png"));
 
+        Mesh mesh = start.Quad.QuadBatch.ObjectPtr.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Same(GameObject.Find("UIQuadBatcher").transform, start.Quad.QuadBatch.ObjectPtr.transform.parent);
+        int corner = start.Quad.QuadBatch.Quads.IndexOf(start.Quad) * 4;
+        Assert.Equal(new[] { new Vector3(-284, 252, 0), new Vector3(-284, 312, 0), new Vector3(-154, 312, 0), new Vector3(-154, 252, 0) },
+            mesh.vertices.Skip(corner).Take(4));
+        Assert.Same(page.Quad.MaterialPtr, page.Quad.QuadBatch.MaterialPtr);
+        Assert.NotSame(start.Quad.QuadBatch, page.Quad.QuadBatch);
+
         viewer.EnableGroup("Menu", false);
         Assert.Equal(0f, start.Quad.Alpha);
         Assert.NotEqual(0f, page.Quad.Alpha);
+        host.Frame();
+        Assert.Equal(0f, mesh.colors[corner].a);
         viewer.EnableLayer("Menu", "start.png", true);
         Assert.Equal(1f, start.Quad.Alpha);
 

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace fenrolio
 {
     /// <summary>
-    /// Hands out UI quads from a pool reserved at start, and each frame recalculates the quads that changed and
-    /// marks their batches for a rebuild.
+    /// Hands out UI quads from a pool reserved at start, and each frame puts the used quads that no batch holds
+    /// into a batch of their material, recalculates the quads that changed and marks their batches for a rebuild.
     /// </summary>
     public class UIQuadManager : MonoBehaviour
     {
@@ -17,6 +17,11 @@ namespace fenrolio
         public int m_ReserveQuads = 512;
 
         private List<UIQuadObject> m_Quads = new List<UIQuadObject>();
+
+        /// <summary>
+        /// One batch a material for the used quads that no script put in a batch of its own.
+        /// </summary>
+        private List<CQuadBatch> m_MaterialBatches = new List<CQuadBatch>();
 
         void Awake()
         {
@@ -120,6 +125,19 @@ namespace fenrolio
             }
         }
 
+        private void AddToMaterialBatch(UIQuadObject _quad)
+        {
+            CQuadBatch batch = m_MaterialBatches.Find(_batch => _batch.MaterialPtr == _quad.MaterialPtr);
+            if (batch == null)
+            {
+                batch = UIQuadBatcher.Instance.Add("UIQuadManager", _quad.MaterialPtr);
+                m_MaterialBatches.Add(batch);
+            }
+
+            batch.Add(_quad);
+            batch.Dirty = true;
+        }
+
         void LateUpdate()
         {
             foreach (UIQuadObject quad in m_Quads)
@@ -128,6 +146,8 @@ namespace fenrolio
                     continue;
 
                 Game.Instance.DebugInfo.m_QuadsReservedAndUsed++;
+                if (quad.QuadBatch == null)
+                    AddToMaterialBatch(quad);
                 if (quad.Dirty || quad.DirtyPosition || quad.DirtyRotation || quad.DirtyScale || quad.DirtySize || quad.DirtyColour)
                     RebuildMesh(quad);
             }

@@ -95,7 +95,7 @@ public class CGame_Controller : MonoBehaviour
 	
 	public void PressingWithDirection(ref CTouch touch, Vector2 direction, int x, int y)
 	{
-		touch.m_State = _STATE.Pressing;
+		touch.m_State = _STATE.Swiping;
 		
 		// Grows 225 units per second and is capped at 200, so from 80 it takes about 0.53 s to
 		// reach the cap.

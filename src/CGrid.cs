@@ -23,8 +23,8 @@ public class CGrid : CBaseClass
 
 	/// <summary>
 	/// Symbol ceilings per round, indexed by Main.Round; a round of 10 or more would run past these
-	/// ten entries. Drawn values 1..4 cast to _HexagonValue, so 1 = Addition, 2 = Subtraction, 3 =
-	/// Multiplication and 4 or 5 land outside the named operators.
+	/// ten entries. Drawn values cast to _HexagonValue, so 1 = Addition, 2 = Subtraction, 3 =
+	/// Multiplication, and a draw of 4 or 5 is also Multiplication.
 	/// </summary>
 	private readonly int [] SYMBOLS_EASY 	= {1,1,2,2,3,3,3,3,3,3};
 	private readonly int [] SYMBOLS_MEDIUM 	= {3,3,3,3,3,3,4,4,4,4};
@@ -193,7 +193,7 @@ public class CGrid : CBaseClass
 		}
 
 		// This does not set Visible directly; SetSymbol sets it from the second argument.
-		_hexagon.SetSymbol((CGrid._HexagonValue)__number, true);
+		_hexagon.SetSymbol((CGrid._HexagonValue)Math.Min(__number, (int)_HexagonValue.Multiplication), true);
 	}
 
 	/// <summary>

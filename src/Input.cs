@@ -109,15 +109,15 @@ public class TouchInput
 							if(touchcheck.m_State == CGame_Controller._STATE.Pressing || touchcheck.m_State == CGame_Controller._STATE.Swiping)
 							{
 								m_PressWithDirectionDelegate( ref touchcheck, touch.deltaPosition, (int)touch.position.x, (int)touch.position.y);
-								// Forced to Swiping after the handler, because
-								// PressingWithDirection sets it back to Pressing.
+								// Swiping after the handler, as PressingWithDirection also sets it.
 								touchcheck.m_State = CGame_Controller._STATE.Swiping;
 							}
 						}
 					}
-					if(touch.phase == TouchPhase.Ended)
+					if(touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 					{
-						// Release is only reported for slots that were being tracked.
+						// Release is only reported for slots that were being tracked; a cancelled
+						// touch is released like an ended one.
 						if(touchcheck.m_State == CGame_Controller._STATE.Pressing || touchcheck.m_State == CGame_Controller._STATE.Swiping)
 						{
 							m_ReleasedDelegate( ref touchcheck, touch.tapCount);	

@@ -94,9 +94,9 @@ public class GameRulesTests
     }
 
     [Fact]
-    public void RoundsStopAtNine()
+    public void RoundsStopAtNineAndLateRoundsDrawOnlyTheThreeOperators()
     {
-        Host host = Play.Game(Play.EasyX, Play.EasyY);
+        Host host = Play.Game(Play.HardX, Play.HardY);
         for (int i = 0; i < 11; i++)
         {
             Game.Instance.Main.SumCompleted();
@@ -104,6 +104,7 @@ public class GameRulesTests
         }
         Assert.Equal(9, Game.Instance.Main.Round);
         Assert.Equal(Game_Main._State.Playing, Game.Instance.Main.State);
+        Assert.DoesNotContain(Play.Cells(host), c => c.Text == "00");
     }
 
     [Fact]
@@ -163,6 +164,8 @@ public class GameRulesTests
         input.CheckForInput(ref check, ref touches, true);
         Assert.Equal(CGame_Controller._STATE.Swiping, finger.m_State);
         Assert.Equal(new Vector2(3, 0), finger.m_vDirection);
+        controller.PressingWithDirection(ref finger, new Vector2(3, 0), 8, 6);
+        Assert.Equal(CGame_Controller._STATE.Swiping, finger.m_State);
 
         Input.touches = new[] { new Touch { fingerId = 2, phase = TouchPhase.Began, position = new Vector2(50, 60) } };
         input.CheckForInput(ref check, ref touches, true);

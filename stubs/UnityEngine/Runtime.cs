@@ -59,7 +59,7 @@ namespace UnityEngine
 
     public enum KeyCode { Home, End, PageUp, PageDown, F1 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {

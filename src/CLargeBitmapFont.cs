@@ -427,7 +427,7 @@ public class CLargeBitmapFont : Baseitem
     //
     public void SetMaterial(Material _material, string _resource)
     {
-        m_Material = new Material(Shader.Find("Custom/UIShader"));
+        m_Material = _material;
         //
         Texture2D _bottomTexture = Resources.Load(_resource) as Texture2D;
         m_Material.mainTexture = _bottomTexture;
@@ -653,7 +653,8 @@ public class CLargeBitmapFont : Baseitem
     private void ProcessString()
     {
         //
-        if ( TextString.Length <= 0 )
+        // Empty text still goes on while old quads are left, so they are removed.
+        if ( TextString.Length <= 0 && m_StringGraphics.Count == 0 )
             return;
 
         //
@@ -729,7 +730,8 @@ public class CLargeBitmapFont : Baseitem
             {
                 // Without a rebuild, _count walks the quads already built. It only advances for
                 // placed letters, so spaces, line breaks and unknown characters take no slot.
-                if (_count < m_StringGraphics.Count)
+                _letter = null;
+                if (_count < m_StringGraphics.Count && FindLetter(TextString[_L]) != null)
                 {
                     _letter = m_StringGraphics[_count];
                 }
@@ -937,13 +939,13 @@ public class CLargeBitmapFont : Baseitem
     public void Text(string _text, bool _forceupdate)
     {
         //
-        if ((_text.IndexOf(TextString, StringComparison.OrdinalIgnoreCase) != -1) && (_text.Length == TextString.Length))
+        if (!_forceupdate && _text == TextString)
             return;
 
         //
         Dirty = true;
-        // The check above returns when the new text equals the current one ignoring case, e.g.
-        // "Score" to "SCORE" does not rebuild. Otherwise the whole string is rebuilt.
+        // The check above returns when the new text equals the current one and no update is
+        // forced. Otherwise the whole string is rebuilt.
         TextString = _text;
         ProcessString();
     }
@@ -1171,8 +1173,7 @@ public class CLargeBitmapFont : Baseitem
         //
         Scale = _scale;
         // Order matters. ZOverride marks the text dirty, so SetPosition rebuilds the old text at
-        // the new position. Text then rebuilds again unless the new text matches the old one
-        // ignoring case.
+        // the new position. Text then rebuilds again, as the update is forced.
         Padding = _padding;
         Alignment = _alignment;
         ZOverride = _zoverride;
@@ -1197,7 +1198,7 @@ public class CLargeBitmapFont : Baseitem
     //
     public void LetterScaleOverride(int _id, float _scale)
     {
-        m_StringGraphics[_id].Graphic.GlobalScale = 0;
+        m_StringGraphics[_id].Graphic.GlobalScale = _scale;
     }
     //
     public void LetterAlpha(int _id, float _alpha)

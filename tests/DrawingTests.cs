@@ -14,7 +14,7 @@ public class DrawingTests
     }
 
     [Fact]
-    public void FontAlignsBreaksLinesAndRebuildsOnlyForNewText()
+    public void FontAlignsBreaksLinesAndRebuildsForNewOrForcedText()
     {
         new Host();
         CLargeBitmapFont left = Font("00", CLargeBitmapFont._Alignment.LEFT);
@@ -32,12 +32,25 @@ public class DrawingTests
         Assert.Equal(200f + lines.DefaultLetterHeight, lines.GetLetterQuad(1).Position.y);
         Assert.Equal(348f, lines.GetLetterQuad(1).Position.x);
 
+        CLargeBitmapFont spaced = Font("0 0", CLargeBitmapFont._Alignment.LEFT);
+        float spacedX = spaced.GetLetterQuad(1).Position.x;
+        spaced.SetPosition(new Vector2(300, 200));
+        Assert.Equal(spacedX, spaced.GetLetterQuad(1).Position.x);
+
         UIQuadObject first = left.GetLetterQuad(0);
-        left.Text("00", true);
+        left.Text("00", false);
         Assert.Same(first, left.GetLetterQuad(0));
-        left.Text("01", true);
+        left.Text("00", true);
         Assert.NotSame(first, left.GetLetterQuad(0));
         Assert.False(first.Used);
+        left.LetterScaleOverride(1, 2f);
+        Assert.Equal(2f, left.GetLetterQuad(1).GlobalScale);
+        UIQuadObject shown = left.GetLetterQuad(0);
+        left.Text("", false);
+        Assert.False(shown.Used);
+        left.Text("SCORE", false);
+        left.Text("score", false);
+        Assert.Equal("score", left.TextString);
 
         right.TrimArea = new Rect(0, 0, 260, 400);
         right.ForceUpdate(false);

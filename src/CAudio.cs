@@ -87,9 +87,10 @@ public class CAudio : MonoBehaviour
         {
             if (m_Sounds[i].Source != null)
             {
-                // A non-looping sound is removed as soon as its source stops. Looping sounds stay
-                // until a timeout runs out or Destroy is called.
-                if (m_Sounds[i].Source.isPlaying == false && m_Sounds[i].Loop == false)
+                // A non-looping sound that was played is removed as soon as its source stops.
+                // Looping sounds, and sounds not yet played, stay until a timeout runs out or
+                // Destroy is called.
+                if (m_Sounds[i].Source.isPlaying == false && m_Sounds[i].Loop == false && m_Sounds[i].Playing)
                 {
                     DestroyImmediate(m_Sounds[i].Source);
                     m_Sounds.Remove(m_Sounds[i]);
@@ -131,7 +132,7 @@ public class CAudio : MonoBehaviour
             newSound.Source.loop = _loop;
 
             // Without autoplay the clip is not assigned to the source, so the caller must set
-            // Source.clip before playing.
+            // Source.clip before playing, and Playing so that the finished sound is removed.
             if (_autoplay && newSound.Clip != null)
             {
                 newSound.Source.clip = newSound.Clip;
@@ -157,6 +158,7 @@ public class CAudio : MonoBehaviour
             if (p == _sound)
             {
                 p.Source.Stop();
+                DestroyImmediate(p.Source);
                 // Removing inside the foreach is followed at once by break, so the enumerator is
                 // never advanced after the list changes.
                 m_Sounds.Remove(_sound);

@@ -199,6 +199,7 @@ public class CListManager
 					m_ChosenList.Words.Add(m_Lists[i].Words[j]);
 				}
 				
+				m_ChosenList.CategoriesToIgnore = new List<string>(m_Lists[i].CategoriesToIgnore);
 				m_ChosenList.Used = m_Lists[i].Used;
 				 
 				return m_ChosenList;
@@ -235,6 +236,7 @@ public class CListManager
 				{
 					m_ChosenList.Words.Add(m_Lists[i].Words[j]);
 				}
+				m_ChosenList.CategoriesToIgnore = new List<string>(m_Lists[i].CategoriesToIgnore);
 				m_ChosenList.Used = false;
 				
 				return m_ChosenList;
@@ -366,7 +368,7 @@ public class CListManager
 		{
 			if(!IsCategoryInIgnoreList(_originalcategory,m_Lists[i]))
 			{
-				if(m_Lists[i] != _originalcategory)
+				if(m_Lists[i].Header != _originalcategory.Header)
 				{
 					for(int j=0; j< m_Lists[i].Words.Count; j++)
 					{

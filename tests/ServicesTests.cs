@@ -18,10 +18,12 @@ public class ServicesTests
         timed.TimeOutAndDelete = 0.3f;
         CAudio.CSound held = audio.Add("audio/correct", true, true, 1f);
         Assert.Null(audio.Add("audio/missing", false, true, 1f));
+        CAudio.CSound later = audio.Add("audio/button", false, false, 1f);
 
         host.Wait(0.2f);
         Assert.True(button.Source == null);
         Assert.False(timed.Source == null);
+        Assert.False(later.Source == null);
         host.Wait(0.2f);
         Assert.True(timed.Source == null);
         Assert.True(held.Source.isPlaying);
@@ -81,6 +83,20 @@ public class ServicesTests
         Assert.True(lists.IsCategoryInIgnoreList(noFruit, lists.GetSpecificList("fruit")));
         Assert.Equal("blue", lists.GetRandomWord(4, noFruit));
         Assert.Equal(string.Empty, lists.GetRandomWord(7));
+
+        void OnlyOtherUnignoredWords(CListManager.CList colours)
+        {
+            for (int i = 0; i < 20; i++)
+                Assert.Equal("horse", lists.GetRandomWord(5, colours));
+        }
+        OnlyOtherUnignoredWords(lists.GetSpecificList("Colours"));
+        lists.ResetListData();
+        lists.GetSpecificList("Fruit");
+        CListManager.CList chosen;
+        do
+            chosen = lists.GetRandomUnusedList(false);
+        while (chosen.Header != "Colours");
+        OnlyOtherUnignoredWords(chosen);
     }
 
     [Fact]

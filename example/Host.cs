@@ -27,14 +27,13 @@ public class Host
         batcher.AddComponent<UIQuadManager>().m_ReserveQuads = 512;
         batcher.AddComponent<UIQuadBatcher>();
 
-        // CheckOrientation grows the camera until this box, just past the layout's top edge, touches the view at
-        // size 516, and settles 4 short of that: at 512 one layout unit is one screen pixel.
+        // CheckOrientation grows the camera until this box, the layout with 4 units to spare above and below, is in
+        // the view at size 516, and settles 4 short of that: at 512 one layout unit is one screen pixel.
         GameObject outline = new GameObject("Outline");
         outline.AddComponent<MeshRenderer>();
-        Mesh box = new Mesh { vertices = new[] { new Vector3(-0.5f, -0.5f, -0.5f), new Vector3(0.5f, 0.5f, 0.5f) } };
+        Mesh box = new Mesh { vertices = new[] { new Vector3(-Width / 2f, -516, -0.5f), new Vector3(Width / 2f, 516, 0.5f) } };
         box.RecalculateBounds();
         outline.AddComponent<MeshFilter>().sharedMesh = box;
-        outline.transform.position = new Vector3(0, 516, 0);
 
         GameObject managers = new GameObject("Managers");
         managers.AddComponent<CAtlasManager>().m_AtlasData.Add(new CAtlasManager.AtlasData

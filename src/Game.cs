@@ -564,7 +564,10 @@ public class Game : MonoBehaviour
                 GameObject p = GameObject.Find("Outline");
                 if (p != null)
                 {
-                    if (GeometryUtility.TestPlanesAABB(Game.Instance.CameraPlanes, p.renderer.bounds))
+                    // Both corners of the outline's box must be in view, not a mere overlap.
+                    Bounds outline = p.renderer.bounds;
+                    if (GeometryUtility.TestPlanesAABB(Game.Instance.CameraPlanes, new Bounds(outline.min, Vector3.zero)) &&
+                        GeometryUtility.TestPlanesAABB(Game.Instance.CameraPlanes, new Bounds(outline.max, Vector3.zero)))
                     {
                         // The fitting size is backed off by m_CameraStartZoomSpeed (5 by default).
                         // For example, if fitting stops at 230, the camera settles at 225.

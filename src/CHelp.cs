@@ -220,6 +220,7 @@ public class CHelp
 	
 	public void Destroy()
 	{
+		fenrolio.UIQuadBatcher.Instance.Destroy("Help_Darken", true);
 		fenrolio.UIQuadBatcher.Instance.Destroy("HelpPage_1", true);
 		fenrolio.UIQuadBatcher.Instance.Destroy("HelpPage_2", true);
 		fenrolio.UIQuadBatcher.Instance.Destroy("HelpPage_3", true);

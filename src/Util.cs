@@ -101,6 +101,7 @@ public class Util {
 		ui.SetUV( _image.UV.xMin, _image.UV.yMin, _image.UV.xMax, _image.UV.yMax );
 		//Set default size
 		ui.Size = _image.TrimSize;		
+		ui.OriginalSize = ui.Size;
 		ui.Name = _name;
 		
 		if ( _image.Rotated == 90 )
@@ -214,10 +215,10 @@ public class Util {
 	public static UIQuadObject BuildQuad( string _texture, float _zoverride, CQuadBatch _batch, Vector3 _position )
 	{
 		// Here the texture name is also used as the quad name, and the shared UI material is used.
-		// Because this overload can return null, reading .Position throws for an unknown image
-		// name.
+		// An unknown image name gives null, as the other overloads do.
 		UIQuadObject quad = Util.BuildQuad( _texture, Util.UIMaterial( false ), _texture, _zoverride, _batch );
-		quad.Position = _position;
+		if ( quad != null )
+			quad.Position = _position;
 		
 		return quad;
 	}

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -47,7 +48,10 @@ public class GameJobsTests
         host.Wait(1.1f);
         Assert.Equal(384f, UIQuadBatcher.Instance.Get("HelpPage_3").Quads[0].Position.x, 1);
 
+        var sounds = (System.Collections.ICollection)typeof(CAudio).GetField("m_Sounds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CAudio.Instance);
+        int playing = sounds.Count;
         host.Click(90, 970);
+        Assert.Equal(playing + 1, sounds.Count);
         Assert.Equal(Game_Title._State.TitleScreen, Game.Instance.Title.State);
         Assert.False(CAdvertising.Instance.m_Hidden);
         host.Wait(1);

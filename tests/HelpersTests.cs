@@ -25,6 +25,13 @@ public class HelpersTests
         Assert.Equal(10f, value.x);
         Assert.True(graph.Delete);
         Assert.True(graph.Finished());
+
+        graph.Clear();
+        graph.Add(new Vector4(0, 0, 0, 0), 0);
+        graph.Add(new Vector4(4, 0, 0, 0), 100);
+        graph.CalculatePercentages();
+        graph.Update(150, ref value);
+        Assert.Equal(4f, value.x);
     }
 
     [Fact]

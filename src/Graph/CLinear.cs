@@ -162,7 +162,8 @@ using UnityEngine;
 		public void Clear()
 		{
 			m_TimeThroughAnim = 0;
-			// m_MaxTime is not reset, so new keys keep the old maximum time if it was larger.
+			// The maximum time starts again from the keys added after this.
+			m_MaxTime = 0;
 			m_pTable.Clear();
 		}
 	}

@@ -453,12 +453,12 @@ namespace fenrolio
 		}
 
 		/// <summary>
-		/// Every loaded document is kept here and accumulates the same way.
+		/// Every loaded document is kept here and emptied the same way.
 		/// </summary>
 		private List<DocumentData>	m_Documents = new List<DocumentData>();
 		/// <summary>
-		/// Nothing here clears this list, so each LoadSheetData call (Start, and OnValidate when
-		/// enabled) appends the sheets again.
+		/// LoadSheetData (Start, and OnValidate when enabled) empties this list and loads every
+		/// sheet again; Load appends.
 		/// </summary>
 		private List<Atlas_Sheet> m_pSheet = new List<Atlas_Sheet>();
 
@@ -521,6 +521,8 @@ namespace fenrolio
 		{
 			// The singleton is reassigned on every load, including loads from OnValidate.
 			Instance = this;
+			m_Documents.Clear();
+			m_pSheet.Clear();
 			//Store loading data
 			AtlasLoadData _data = new AtlasLoadData();
 

@@ -100,6 +100,10 @@ namespace fenrolio
 
         public void Clear()
         {
+            for(int i = 0; i < m_Quads.Count; i++)
+            {
+                m_Quads[i].QuadBatch = null;
+            }
             m_Quads.Clear();
         }
 
@@ -146,7 +150,7 @@ namespace fenrolio
             m_Object.transform.localRotation = Quaternion.identity;
 
             m_Renderer                  = m_Object.AddComponent<MeshRenderer>();
-            m_Renderer.sharedMaterial   = _material;
+            MaterialPtr                 = _material;
             m_Filter                    = m_Object.AddComponent<MeshFilter>();
 
             m_Object.renderer.castShadows  = false;

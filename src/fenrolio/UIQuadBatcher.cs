@@ -26,7 +26,6 @@ namespace fenrolio
             CQuadBatch batch = new CQuadBatch();
             batch.Name = _name;
             batch.AddComponents(_material);
-            batch.MaterialPtr = _material;
             m_Batches.Add(batch);
             return batch;
         }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using fenrolio;
@@ -70,6 +71,12 @@ public class DrawingTests
         Assert.Null(CFontManager.Instance.Find("Arial"));
     }
 
+    /// <summary>What the editor calls when the component's inspector values change.</summary>
+    static void Validate(MonoBehaviour component)
+    {
+        component.GetType().GetMethod("OnValidate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(component, null);
+    }
+
     [Fact]
     public void AtlasFlipsUVsAndFindsImagesByName()
     {
@@ -82,6 +89,10 @@ public class DrawingTests
         Assert.Null(atlas.Image("background", false));
         Assert.Same(background, atlas.Image("background", true));
         Assert.Equal(29, atlas.Filenames.Count);
+        atlas.UpdateOnValidate = true;
+        Validate(atlas);
+        Assert.Equal(29, atlas.Filenames.Count);
+        Assert.NotSame(background, atlas.Image("background.png", false));
 
         AtlasGraphicImage graphic = new GameObject().AddComponent<AtlasGraphicImage>();
         graphic.UpdateData(atlas.Filenames.IndexOf("grid.png"));
@@ -165,6 +176,8 @@ public class DrawingTests
         CPSDViewer viewer = new GameObject("Viewer").AddComponent<CPSDViewer>();
         viewer.m_PSDData.Add(new CPSDViewer.CPSDDataFile { m_AtlasData = (TextAsset)Resources.Load("test/psd/layout"), m_BaseFolder = "test/psd/" });
         viewer.m_ReparentGroups.Add(new CPSDViewer.CReparent { m_Child = "UIQuadBatcher/PSD/Menu/Art", m_NewParent = "UIQuadBatcher/PSD" });
+        CAtlasManager.AtlasLoadData loaded = new CAtlasManager.AtlasLoadData();
+        CAtlasManager.Instance.Load("heet_atlas", "test/psd/", true, ref loaded);
         host.Frame();
 
         Assert.Equal(new[] { "Menu", "Menu/Art" }, viewer.m_Groups);
@@ -183,6 +196,7 @@ public class DrawingTests
             mesh.vertices.Skip(corner).Take(4));
         Assert.Same(page.Quad.MaterialPtr, page.Quad.QuadBatch.MaterialPtr);
         Assert.NotSame(start.Quad.QuadBatch, page.Quad.QuadBatch);
+        Assert.NotSame(start.Quad.MaterialPtr, viewer.GetLayer("", "dot.png").Quad.MaterialPtr);
 
         viewer.EnableGroup("Menu", false);
         Assert.Equal(0f, start.Quad.Alpha);
@@ -195,5 +209,11 @@ public class DrawingTests
         Assert.Equal("Menu", viewer.GetGroup("Menu").name);
         Assert.NotNull(GameObject.Find("UIQuadBatcher/PSD/Art"));
         Assert.Null(GameObject.Find("UIQuadBatcher/PSD/Menu/Art"));
+
+        viewer.UpdateOnValidate = true;
+        Validate(viewer);
+        Transform batcher = GameObject.Find("UIQuadBatcher").transform;
+        Assert.Single(Enumerable.Range(0, batcher.childCount), i => batcher.GetChild(i).gameObject.name == "PSD");
+        Assert.NotNull(GameObject.Find("UIQuadBatcher/PSD/Art"));
     }
 }

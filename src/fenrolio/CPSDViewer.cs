@@ -206,8 +206,8 @@ namespace fenrolio
         }
 
         /// <summary>
-        /// Each reload first returns all current quads to the manager, so toggling this in the
-        /// editor does not pile up duplicate quads.
+        /// Each reload first returns all current quads to the manager and destroys the group
+        /// objects, so toggling this in the editor does not pile up duplicates.
         /// </summary>
         private void OnValidate()
         {
@@ -219,6 +219,7 @@ namespace fenrolio
         {
             ClearItemData();
             DeletePSDData();
+            DeleteMaterials();
         }
 
         /// <summary>
@@ -268,11 +269,19 @@ namespace fenrolio
         /// m_Groups lists every parent path before its children, because ReadLayerData adds a group
         /// before recursing into it. For "A/B/C", A and B are found and C is created under B. If a
         /// segment is missing, the walk stops and the last segment is created under the deepest
-        /// match.
+        /// match; a group that exists there already is not made again.
         /// </summary>
         private void BuildGroupObjects()
         {
             GameObject _parent;
+
+            foreach(GameObject obj in m_GameObjectGroup)
+            {
+                DestroyImmediate(obj);
+            }
+            m_GameObjectGroup.Clear();
+            if(m_PSDRoot != null)
+                DestroyImmediate(m_PSDRoot);
 
             m_PSDRoot = new GameObject();
             m_PSDRoot.name = "PSD";
@@ -289,14 +298,14 @@ namespace fenrolio
 
                 string[] _groups = _group.Split('/');
 
-                for(int i = 0; i < _groups.Length; i++)
+                for(int i = 0; i < _groups.Length - 1; i++)
                 {
                     if(_parent.transform.Find(_groups[i]) == null)
                         break;
                     _parent = _parent.transform.Find(_groups[i]).gameObject;
                 }
 
-                if(_parent == null)
+                if(_parent.transform.Find(_groups[_groups.Length-1]) != null)
                     continue;
 
                 GameObject _groupObject     = new GameObject();
@@ -567,14 +576,13 @@ namespace fenrolio
                     _size.y       = int.Parse(node.Attributes["Height"].InnerText);
                     _layer.Size = _size;
 
-                    // The group path is built with a trailing slash; BuildLayers strips it before
-                    // any lookup.
+                    // The group path is built with a trailing slash, which is stripped here.
                     foreach(string _gr in _psdfile.Groups)
                     {
                         _layer.Group = _layer.Group + _gr + "/";
                     }
-                    if(_layer.Group.Length > 2)
-                        _layer.Group.Remove(_layer.Group.Length - 1);
+                    if(_layer.Group.Length >= 2)
+                        _layer.Group = _layer.Group.Remove(_layer.Group.Length - 1);
 
                     m_Items.Add(_layer);
                 }
@@ -607,7 +615,7 @@ namespace fenrolio
 
             for(int i = 0 ; i < m_Items.Count; i++)
             {
-                // Removes the trailing slash left by ReadLayerData.
+                // Removes a trailing slash, should one be left.
                 if(m_Items[i].Group.Length >= 2)
                 {
                     if(m_Items[i].Group[m_Items[i].Group.Length-1] == '/')
@@ -679,9 +687,9 @@ namespace fenrolio
                 {
                     // Loose-texture layers each get their own material, which is not added to
                     // m_MaterialList.
-                    Material _mat = new Material(Shader.Find("Custom/UIShader"));
                     if(m_Items[i].ActualFilename.Length > 0)
                     {
+                        Material _mat = new Material(Shader.Find("Custom/UIShader"));
                         m_Items[i].Quad = Util.BuildQuad(m_Items[i].Filename, _mat, (Texture2D) Resources.Load(m_Items[i].ActualFilename), _zPosition);
                         if(m_Items[i].Quad != null)
                         {
@@ -699,13 +707,13 @@ namespace fenrolio
         }
 
         /// <summary>
-        /// Case-insensitive substring match: returns the first stored name that contains _name.
+        /// Case-insensitive match of the whole stored name.
         /// </summary>
         private CMaterial FindMaterial(string _name)
         {
             foreach(CMaterial _mat in m_MaterialList)
             {
-                if(_mat.Name.IndexOf(_name, StringComparison.OrdinalIgnoreCase) > -1)
+                if(_mat.Name.IndexOf(_name, StringComparison.OrdinalIgnoreCase) > -1 && _mat.Name.Length == _name.Length)
                     return _mat;
             }
 

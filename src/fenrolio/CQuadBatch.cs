@@ -89,8 +89,8 @@ namespace fenrolio
 
         #region Quad
         /// <summary>
-        /// Add and Remove keep the quad's QuadBatch back-reference in step with membership of this
-        /// list.
+        /// Add, Remove and Clear keep the quad's QuadBatch back-reference in step with membership
+        /// of this list.
         /// </summary>
         public void Add(UIQuadObject _quad)
         {

@@ -119,23 +119,23 @@ public class Util {
 	public static UIQuadObject BuildQuad( string _name, Material _material, string _imagename, float _zoverride )
 	{
 		//Set image from _atlas
-		Atlas_Image null_image = CAtlasManager.Instance.Image( _imagename, false );
+		Atlas_Image image = CAtlasManager.Instance.Image( _imagename, false );
 		
-		if ( null_image != null )
+		if ( image != null )
 		{	
 			//Create new quad
-            UIQuadObject ui = UIQuadManager.Instance.Add(_material, null_image.Sheet.TexturePtr, _zoverride);
+            UIQuadObject ui = UIQuadManager.Instance.Add(_material, image.Sheet.TexturePtr, _zoverride);
             
 			//Set UV 
-			ui.SetUV( null_image.UV.xMin, null_image.UV.yMin, null_image.UV.xMax, null_image.UV.yMax );
+			ui.SetUV( image.UV.xMin, image.UV.yMin, image.UV.xMax, image.UV.yMax );
 			//Set default size
-			ui.Size = null_image.TrimSize;
+			ui.Size = image.TrimSize;
 			ui.OriginalSize = ui.Size;
 			ui.Name = _name;
 	
-			if ( null_image.Rotated == 90 )
+			if ( image.Rotated == 90 )
 			{
-				ui.Size = new Vector2( null_image.TrimSize.y, null_image.TrimSize.x );
+				ui.Size = new Vector2( image.TrimSize.y, image.TrimSize.x );
 				ui.OriginalSize = ui.Size;
 				ui.RotationOffset = 90.0f;
 				ui.DirtyRotation = true;
@@ -150,23 +150,23 @@ public class Util {
 	public static UIQuadObject BuildQuad( string _name, Material _material, string _imagename, float _zoverride, CQuadBatch _batch )
 	{
 		//Set image from _atlas
-		Atlas_Image null_image = CAtlasManager.Instance.Image( _imagename, false );
+		Atlas_Image image = CAtlasManager.Instance.Image( _imagename, false );
 		
-		if ( null_image != null )
+		if ( image != null )
 		{	
 			//Create new quad
-            UIQuadObject ui = UIQuadManager.Instance.Add(_material, null_image.Sheet.TexturePtr, _zoverride);
+            UIQuadObject ui = UIQuadManager.Instance.Add(_material, image.Sheet.TexturePtr, _zoverride);
 			
 			//Set UV 
-			ui.SetUV( null_image.UV.xMin, null_image.UV.yMin, null_image.UV.xMax, null_image.UV.yMax );
+			ui.SetUV( image.UV.xMin, image.UV.yMin, image.UV.xMax, image.UV.yMax );
 			//Set default size
-			ui.Size = null_image.TrimSize;
+			ui.Size = image.TrimSize;
 			ui.OriginalSize = ui.Size;
 			ui.Name = _name;
 	
-			if ( null_image.Rotated == 90 )
+			if ( image.Rotated == 90 )
 			{
-				ui.Size = new Vector2( null_image.TrimSize.y, null_image.TrimSize.x );
+				ui.Size = new Vector2( image.TrimSize.y, image.TrimSize.x );
 				ui.OriginalSize = ui.Size;
 				ui.RotationOffset = 90.0f;
 				ui.DirtyRotation = true;
@@ -290,12 +290,12 @@ public class Util {
 	
 	public static void UpdateQuadWithNewResource( ref UIQuadObject _quad, string _resource ) {
 		//Retrieve image
-		Atlas_Image null_image = CAtlasManager.Instance.Image( _resource, false );
-		if ( null_image != null )
+		Atlas_Image image = CAtlasManager.Instance.Image( _resource, false );
+		if ( image != null )
 		{
 			//Update UV
-			_quad.SetUV( null_image.UV );
-            _quad.Size = null_image.TrimSize;
+			_quad.SetUV( image.UV );
+            _quad.Size = image.TrimSize;
             _quad.OriginalSize = _quad.Size;
 			//Rebuild quad
             UIQuadManager.Instance.RebuildMesh(_quad);
@@ -304,12 +304,12 @@ public class Util {
 		
 	public static void UpdateQuadWithNewResource( UIQuadObject _quad, string _resource ) {
 		//Retrieve image
-		Atlas_Image null_image = CAtlasManager.Instance.Image( _resource, false );
-		if ( null_image != null )
+		Atlas_Image image = CAtlasManager.Instance.Image( _resource, false );
+		if ( image != null )
 		{
 			//Update UV
-			_quad.SetUV( null_image.UV );
-            _quad.Size = null_image.TrimSize;
+			_quad.SetUV( image.UV );
+            _quad.Size = image.TrimSize;
             _quad.OriginalSize = _quad.Size;
 			//Rebuild quad
             UIQuadManager.Instance.RebuildMesh(_quad);

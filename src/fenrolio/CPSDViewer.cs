@@ -429,8 +429,8 @@ namespace fenrolio
                     return;
                 }
 
-                Stream xmlnode = new MemoryStream(_data.bytes);
-                XmlTextReader _data_reader = new XmlTextReader (xmlnode);
+                Stream xmlstream = new MemoryStream(_data.bytes);
+                XmlTextReader _data_reader = new XmlTextReader (xmlstream);
                 // With no resolver, external DTDs and entities are never fetched while parsing.
                 _data_reader.XmlResolver = null;
                 XmlDocument _data_document = new XmlDocument();
@@ -450,7 +450,7 @@ namespace fenrolio
                 }
 
                 _data_reader.Close();
-                xmlnode.Close();
+                xmlstream.Close();
             }
 
             // Runs after every file is parsed, so the full group list is known before any objects
@@ -609,7 +609,7 @@ namespace fenrolio
                 return;
             }
 
-            Atlas_Image  _images;
+            Atlas_Image  _image;
             float        _zPosition = 0.0f;
             string       _filename = string.Empty;
 
@@ -636,33 +636,32 @@ namespace fenrolio
                     _reference = true;
                 }
 
-                _images     = CAtlasManager.Instance.Image(_filename, _reference);
-                if(_images == null)
+                _image     = CAtlasManager.Instance.Image(_filename, _reference);
+                if(_image == null)
                 {
                     _filename =  m_Items[i].Group + "/" + m_Items[i].Filename;
                     _filename = _filename.Replace(".png",string.Empty);
-                    string _temp = _filename;
                     // For example, "Body/Arm.png" at (12,40) becomes "Body/Arm-12-40.png".
-                    _filename = _temp + "-" + ((int)m_Items[i].Position.x).ToString() + "-" + ((int)m_Items[i].Position.y).ToString() + ".png";
+                    _filename = _filename + "-" + ((int)m_Items[i].Position.x).ToString() + "-" + ((int)m_Items[i].Position.y).ToString() + ".png";
 
                     if(_filename[0] == '/')
                         _filename = _filename.Remove(0,1);
 
                     // attempt to find it 
-                    _images = CAtlasManager.Instance.Image(_filename, false);
+                    _image = CAtlasManager.Instance.Image(_filename, false);
                 }
 
-                if(_images != null)
+                if(_image != null)
                 {
                     Material _material = null;
                     
                     // One material is shared for each atlas texture name, so quads on the same
                     // sheet reuse it.
-                    CMaterial _matches = FindMaterial(_images.Sheet.TexturePtr.name);
+                    CMaterial _matches = FindMaterial(_image.Sheet.TexturePtr.name);
                     if(_matches == null)
                     {
                         CMaterial _cmat = new CMaterial();
-                        _cmat.Name = _images.Sheet.TexturePtr.name;
+                        _cmat.Name = _image.Sheet.TexturePtr.name;
                         _cmat.MaterialPtr = new Material(Shader.Find("Custom/UIShader"));
                         m_MaterialList.Add(_cmat);
                         _material = _cmat.MaterialPtr;
@@ -672,7 +671,7 @@ namespace fenrolio
                         _material = _matches.MaterialPtr;
                     }
 
-                    m_Items[i].Quad = Util.BuildQuad(m_Items[i].Filename, _material, _images, _zPosition);
+                    m_Items[i].Quad = Util.BuildQuad(m_Items[i].Filename, _material, _image, _zPosition);
                     // Position is the layer's top-left corner, so the quad is centred: (10,20)
                     // with size (30,40) gives (25,40).
                     m_Items[i].Quad.Position = m_Items[i].Position + m_Items[i].Size / 2.0f;
@@ -680,7 +679,7 @@ namespace fenrolio
 
                     // The quad is forced to the layer size when the atlas stores a trimmed size
                     // that differs.
-                    if(_images.TrimSize != m_Items[i].Size)
+                    if(_image.TrimSize != m_Items[i].Size)
                         m_Items[i].Quad.Size = m_Items[i].Size;
                 }
                 else

@@ -380,16 +380,13 @@ public class Baseitem
             this.Dirty = true;
         }
 
-        Graph.CLinear p2 = null;
-
         if (m_Transforms.Count > 0)
         {
             // The list is walked backwards so that RemoveAt does not skip the entry after a
             // removed one.
             for (int i = m_Transforms.Count - 1; i > -1; i--)
             {
-                p2 = m_Transforms[i].m_Transform;
-                if (p2.Delete)
+                if (m_Transforms[i].m_Transform.Delete)
                     m_Transforms.RemoveAt(i);
             }
         }

@@ -386,7 +386,7 @@ public class CLargeBitmapFont : Baseitem
         {
             Letter _letter = new Letter();
             //
-            _letter.Code = int.Parse((string)_node.Attributes["ascii"].InnerText);
+            _letter.Code = int.Parse(_node.Attributes["ascii"].InnerText);
             //
             _letter.Size = Util.Parse2(_node.Attributes["size"].InnerText);
 
@@ -394,7 +394,7 @@ public class CLargeBitmapFont : Baseitem
             if (_node.Attributes["offset"] != null)
             {
                 // Only a vertical offset is read; x stays 0.
-                float _offset = float.Parse((string)_node.Attributes["offset"].InnerText);
+                float _offset = float.Parse(_node.Attributes["offset"].InnerText);
                 _letter.Offset = new Vector2(0, _offset);
             }
 
@@ -1052,15 +1052,10 @@ public class CLargeBitmapFont : Baseitem
             if (UIQuadManager.Instance != null)
             {
                 //
-                Letter _letter = null;
-                //
-                foreach (Letter _let in m_StringGraphics)
+                foreach (Letter _letter in m_StringGraphics)
                 {
                     // Without a batch, Hide deletes the quads but keeps the Letter entries and
                     // their Graphic references.
-                    _letter = _let;
-
-                    //
                     UIQuadManager.Instance.Delete(_letter.Graphic);
                 }
 
@@ -1082,15 +1077,10 @@ public class CLargeBitmapFont : Baseitem
             if (UIQuadManager.Instance != null)
             {
                 //
-                Letter _letter = null;
-                //
-                foreach (Letter _let in m_StringGraphics)
+                foreach (Letter _letter in m_StringGraphics)
                 {
                     // Without a batch, Show resets each quad's scale and then forces a full
                     // rebuild.
-                    _letter = _let;
-
-                    //
                     _letter.Graphic.GlobalScale = m_Scale;
                 }
 

@@ -31,9 +31,9 @@ public class CPlayerPrefs
 	public void AddValue(string _label, _Type _type, string _value)
 	{
 		CUserData newvalue = new CUserData();
-		newvalue.ValueLabel = (string)_label;
+		newvalue.ValueLabel = _label;
 		newvalue.ValueType = _type;
-		newvalue.Value = (string)_value;
+		newvalue.Value = _value;
 		m_Data.Add(newvalue);
 		
 		if(PlayerPrefs.HasKey(_label) == true)
@@ -69,7 +69,7 @@ public class CPlayerPrefs
 			if(m_Data[i].ValueLabel.IndexOf(_label, StringComparison.OrdinalIgnoreCase) != -1)
 			{
 				if( _type == _Type.eString)
-					m_Data[i].Value = (string)_value;
+					m_Data[i].Value = _value;
 			}
 		}
 	}
